@@ -217,7 +217,7 @@ namespace OrcaToCSV
                                 case "Disease_Class":
                                     result.diseaseinfo[diseaseseq].DiseClass = reader.Value;
                                     break;
-                                case " PatDiseaseInfo.diseaseinfo":
+                                case "Disease_Receipt_Print":
                                     result.diseaseinfo[diseaseseq].DiseRecePrint = reader.Value;
                                     break;
                                 case "Disease_Receipt_Print_Period":

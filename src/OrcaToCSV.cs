@@ -29,9 +29,28 @@ namespace OrcaToCSV
 }
 namespace OrcaToCSV
 {
+    public partial class OrcaToCSV : Form
+    {
+        // ORCAサーバーへの接続情報
+        public class ConnfigInfo
+        {
+            public string OrcaSVIPAddress;
+            public string OrcaSVPort;
+            public string OrcaUser;
+            public string OrcaPassword;
+            // 前回出力した最後の受付・会計時刻（空はすべて）
+            public string AceptTime = "";
+        }
+
+        public OrcaToCSV()
+        {
+            InitializeComponent();
+        }
+    }
+
     public class PatientMain
     {
-        public static void GetData(ConnfigInfo con,AceeptInfo List)
+        public static void GetData(OrcaToCSV.ConnfigInfo con,AceeptInfo List)
         {
 
             string APIAddress = con.OrcaSVIPAddress;
@@ -276,7 +295,7 @@ namespace OrcaToCSV
             }
         }
 
-        public static void GetJyusinPtList(ConnfigInfo con, string ReqCd, string d, string DeptCd)
+        public static void GetJyusinPtList(OrcaToCSV.ConnfigInfo con, string ReqCd, string d, string DeptCd)
         {
 
             string APIAddress = con.OrcaSVIPAddress;
@@ -373,7 +392,7 @@ namespace OrcaToCSV
             }
         }
 
-        public static void GetPtList(ConnfigInfo con, string StartDate, string EndDate, string TestPtFlg)
+        public static void GetPtList(OrcaToCSV.ConnfigInfo con, string StartDate, string EndDate, string TestPtFlg)
         {
 
             string APIAddress = con.OrcaSVIPAddress;
