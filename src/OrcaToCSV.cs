@@ -42,9 +42,260 @@ namespace OrcaToCSV
             public string AceptTime = "";
         }
 
+        ConnfigInfo con = new ConnfigInfo();
+
         public OrcaToCSV()
         {
             InitializeComponent();
+            txtServer.Text = Properties.Settings.Default.OrcaSVIPAddress;
+            txtPort.Text = Properties.Settings.Default.OrcaSVPort;
+            txtUser.Text = Properties.Settings.Default.OrcaUser;
+            txtPassword.Text = Properties.Settings.Default.OrcaPassword;
+            txtOutputFolder.Text = Properties.Settings.Default.OutputFolder;
+        }
+
+        private void OrcaToCSV_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            Properties.Settings.Default.OrcaSVIPAddress = txtServer.Text;
+            Properties.Settings.Default.OrcaSVPort = txtPort.Text;
+            Properties.Settings.Default.OrcaUser = txtUser.Text;
+            Properties.Settings.Default.OrcaPassword = txtPassword.Text;
+            Properties.Settings.Default.OutputFolder = txtOutputFolder.Text;
+            Properties.Settings.Default.Save();
+        }
+
+        // 日付を変えたら、その日の受付はすべて出力し直す
+        private void dtpDate_ValueChanged(object sender, EventArgs e)
+        {
+            con.AceptTime = "";
+        }
+
+        // 画面の接続情報を読む
+        private void ReadConnfig()
+        {
+            con.OrcaSVIPAddress = txtServer.Text;
+            con.OrcaSVPort = txtPort.Text;
+            con.OrcaUser = txtUser.Text;
+            con.OrcaPassword = txtPassword.Text;
+        }
+
+        // 受付一覧・患者情報・病名・診療行為
+        private void btnUketuke_Click(object sender, EventArgs e)
+        {
+            ReadConnfig();
+            string date = dtpDate.Value.ToString("yyyy-MM-dd");
+            List<string> status = new List<string>();
+            try
+            {
+                AcceptlstMain.GetData(con, date);
+                if (!Answered("Uketuke.xml", status))
+                    return;
+                AceeptInfo info = AcceptlstMain.UketukeXMLRead(con, "Uketuke.xml");
+                status.Add("受付 " + info.ResultCode + " " + info.ResultMessage);
+                List<PatientAceptInfo> pts = Patients(info);
+                if (pts.Count > 0)
+                {
+                    PatientMain.GetData(con, info);
+                    if (!Answered("Patient.xml", status))
+                        return;
+                    PatientMain.PatientXMLRead("Patient.xml", info);
+                    status.Add("患者 " + info.ResultCode + " " + info.ResultMessage);
+                }
+                status.Add("Uketuke.csv " + WriteCsv("Uketuke.csv", AcceptHeader(true), pts.ConvertAll(pt => AcceptRow(pt, true))) + "件");
+                if (pts.Count == 0)
+                    return;
+
+                List<string[]> diseases = new List<string[]>();
+                List<string[]> syoho = new List<string[]>();
+                List<string> diseaseResults = new List<string>();
+                List<string> syohoResults = new List<string>();
+                foreach (PatientAceptInfo pt in pts)
+                {
+                    DiseaseMain.GetData(con, pt.PatId, dtpDate.Value.ToString("yyyy-MM"));
+                    if (!Answered("Disease.xml", status))
+                        return;
+                    PatientDiseaseInfo dis = DiseaseMain.DiseaseXMLRead("Disease.xml");
+                    diseaseResults.Add(dis.ResultCode + " " + dis.ResultMessage);
+                    foreach (DiseaseInfo d in dis.diseaseinfo)
+                    {
+                        if (d.DiseName == "")
+                            break;
+                        List<string> row = new List<string> { pt.PatId, d.DiseInOut, d.DiseDepCode, d.InsuCombiNum, d.DiseName };
+                        foreach (DiseaseSingleInfo single in d.combibyomei)
+                            row.AddRange(new[] { single.DiseSingleCode, single.DiseSingleName, single.DiseSingleCondition });
+                        row.AddRange(new[] { d.DiseCategory, d.DiseStartDate, d.DiseEndDate, d.DiseOutCome, d.DiseClass,
+                            d.DiseRecePrint, d.DiseRecePrintPeriod, d.InsuDiseFlag });
+                        diseases.Add(row.ToArray());
+                    }
+
+                    SyohoMain.GetData(con, pt, date);
+                    if (!Answered("Sinryo.xml", status))
+                        return;
+                    JyusinPatientInfo jyusin = SyohoMain.SyohoXMLRead("Sinryo.xml");
+                    syohoResults.Add(jyusin.ResultCode + " " + jyusin.ResultMessage);
+                    foreach (MedicalListInfo ml in jyusin.jyusininfo)
+                    {
+                        foreach (MedicalInfo mi in ml.medicalinfo)
+                        {
+                            if (mi.MedicalClass == "")
+                                break;
+                            foreach (MedicationInfo m in mi.medicationinfo)
+                            {
+                                if (string.IsNullOrEmpty(m.MedicationCode))
+                                    break;
+                                syoho.Add(new[] { jyusin.PatId, jyusin.PerformDate, jyusin.DeptCode, jyusin.DeptName,
+                                    mi.MedicalClass, mi.MedicalClassName, mi.MedicalClassNum, mi.MedicalClassPoint, mi.MedicalClassMoney, mi.MedicalClassCode,
+                                    m.MedicationCode, m.MedicationName, m.MedicationNum, m.UnitCode, m.UnitName });
+                            }
+                        }
+                    }
+                }
+                status.Add("病名 " + Summary(diseaseResults));
+                List<string> diseaseHeader = new List<string> { "PatId", "DiseInOut", "DiseDepCode", "InsuCombiNum", "DiseName" };
+                for (int i = 1; i <= DiseaseInfo.SingleMax; i++)
+                    diseaseHeader.AddRange(new[] { "DiseSingleCode" + i, "DiseSingleName" + i, "DiseSingleCondition" + i });
+                diseaseHeader.AddRange(new[] { "DiseCategory", "DiseStartDate", "DiseEndDate", "DiseOutCome", "DiseClass",
+                    "DiseRecePrint", "DiseRecePrintPeriod", "InsuDiseFlag" });
+                status.Add("Disease.csv " + WriteCsv("Disease.csv", diseaseHeader.ToArray(), diseases) + "件");
+                status.Add("診療行為 " + Summary(syohoResults));
+                status.Add("Syoho.csv " + WriteCsv("Syoho.csv", new[] { "PatId", "PerformDate", "DeptCode", "DeptName",
+                    "MedicalClass", "MedicalClassName", "MedicalClassNum", "MedicalClassPoint", "MedicalClassMoney", "MedicalClassCode",
+                    "MedicationCode", "MedicationName", "MedicationNum", "UnitCode", "UnitName" }, syoho) + "件");
+
+                // 次に押したときは、これより後の受付・会計だけを出力する
+                foreach (PatientAceptInfo pt in pts)
+                {
+                    foreach (string t in new[] { pt.AcceptTime, pt.accnttime })
+                    {
+                        if (t.CompareTo(con.AceptTime) > 0)
+                            con.AceptTime = t;
+                    }
+                }
+            }
+            finally
+            {
+                lblStatus.Text = string.Join(" / ", status);
+            }
+        }
+
+        // 来院患者一覧
+        private void btnJyusin_Click(object sender, EventArgs e)
+        {
+            ReadConnfig();
+            List<string> status = new List<string>();
+            PatientMain.GetJyusinPtList(con, "01", dtpDate.Value.ToString("yyyy-MM-dd"), txtDeptCode.Text);
+            if (Answered("PatientList.xml", status))
+            {
+                AceeptInfo info = AcceptlstMain.UketukeXMLRead(con, "PatientList.xml");
+                status.Add("来院患者 " + info.ResultCode + " " + info.ResultMessage);
+                status.Add("Jyusin.csv " + WriteCsv("Jyusin.csv", AcceptHeader(false), Patients(info).ConvertAll(pt => AcceptRow(pt, false))) + "件");
+            }
+            lblStatus.Text = string.Join(" / ", status);
+        }
+
+        // 新規・更新患者一覧
+        private void btnPatientList_Click(object sender, EventArgs e)
+        {
+            ReadConnfig();
+            List<string> status = new List<string>();
+            PatientMain.GetPtList(con, dtpDate.Value.ToString("yyyy-MM-dd"), dtpEndDate.Value.ToString("yyyy-MM-dd"), chkTestPatient.Checked ? "1" : "0");
+            if (Answered("PatientList.xml", status))
+            {
+                PatientListInfo list = new PatientListInfo();
+                PatientMain.PatientListXMLRead("PatientList.xml", list);
+                status.Add("患者一覧 " + list.ResultCode + " " + list.ResultMessage);
+                List<string[]> rows = new List<string[]>();
+                foreach (PatientListPtInfo pt in list.PtListInfo)
+                {
+                    if (string.IsNullOrEmpty(pt.PatId))
+                        break;
+                    rows.Add(new[] { pt.PatId, pt.PatName, pt.PatKana, pt.PatBirth, pt.PatSex, pt.CreateDate, pt.UpdateDate, pt.TestPatientFlg });
+                }
+                status.Add("PatientList.csv " + WriteCsv("PatientList.csv", new[] { "PatId", "PatName", "PatKana", "PatBirth", "PatSex",
+                    "CreateDate", "UpdateDate", "TestPatientFlg" }, rows) + "件");
+            }
+            lblStatus.Text = string.Join(" / ", status);
+        }
+
+        // 応答ファイルがなければ（呼び出しが失敗して理由はもう出ている）出力をやめる
+        private static bool Answered(string filename, List<string> status)
+        {
+            if (File.Exists(filename))
+                return true;
+            status.Add(filename + " がありません");
+            return false;
+        }
+
+        // PatIdが空の行で一覧は終わる
+        private static List<PatientAceptInfo> Patients(AceeptInfo info)
+        {
+            List<PatientAceptInfo> pts = new List<PatientAceptInfo>();
+            foreach (PatientAceptInfo pt in info.PtInfo)
+            {
+                if (string.IsNullOrEmpty(pt.PatId))
+                    break;
+                pts.Add(pt);
+            }
+            return pts;
+        }
+
+        // 同じ結果の数をまとめる（例: 00 処理終了×3）
+        private static string Summary(List<string> results)
+        {
+            List<string> parts = new List<string>();
+            foreach (string r in new HashSet<string>(results))
+                parts.Add(r + "×" + results.FindAll(x => x == r).Count);
+            return string.Join(", ", parts);
+        }
+
+        // 受付の列（UketukeXMLReadの順、住所・電話はPatientXMLReadのもの）
+        private static string[] AcceptHeader(bool address)
+        {
+            List<string> h = new List<string> { "AcceptTime", "AcceptId", "DepCode", "DepName", "DocCode", "DocName", "MedicalInfo", "accnttime",
+                "PatId", "PatName", "PatKana", "PatBirth", "PatSex", "denpyono", "PatSeq", "InsuConbiNo",
+                "InsuProvideClass", "InsuProvideNumber", "InsuProvideName", "InsuPersonSymbl", "InsuPersonNumber", "InsuPersonAssist",
+                "InsuPersonContinu", "InsuRelation", "InsuPersonName", "InsuCertStart", "InsuCertExpire" };
+            for (int i = 1; i <= PatientAceptInfo.PbInsuMax; i++)
+                h.AddRange(new[] { "PublicInsuClass" + i, "PublicInsuName" + i, "PublicInsurerNum" + i, "PublicInsuredPersonNum" + i,
+                    "RateAdmit" + i, "MoneyAdmit" + i, "RateOutPt" + i, "MoneyOutPt" + i, "CertStarDatet" + i, "CerEndDate" + i });
+            if (address)
+                h.AddRange(new[] { "PatZipCode", "PatAddress1", "PatAddress2", "PatTel1", "PatTel2" });
+            return h.ToArray();
+        }
+
+        private static string[] AcceptRow(PatientAceptInfo pt, bool address)
+        {
+            List<string> r = new List<string> { pt.AcceptTime, pt.AcceptId, pt.DepCode, pt.DepName, pt.DocCode, pt.DocName, pt.MedicalInfo, pt.accnttime,
+                pt.PatId, pt.PatName, pt.PatKana, pt.PatBirth, pt.PatSex, pt.denpyono, pt.PatSeq.ToString(), pt.InsuConbiNo,
+                pt.InsuProvideClass, pt.InsuProvideNumber, pt.InsuProvideName, pt.InsuPersonSymbl, pt.InsuPersonNumber, pt.InsuPersonAssist,
+                pt.InsuPersonContinu, pt.InsuRelation, pt.InsuPersonName, pt.InsuCertStart, pt.InsuCertExpire };
+            foreach (PatientPublicInsuInfo pb in pt.PtPbInsu)
+                r.AddRange(new[] { pb.PublicInsuClass, pb.PublicInsuName, pb.PublicInsurerNum, pb.PublicInsuredPersonNum,
+                    pb.RateAdmit, pb.MoneyAdmit, pb.RateOutPt, pb.MoneyOutPt, pb.CertStarDatet, pb.CerEndDate });
+            if (address)
+                r.AddRange(new[] { pt.PatZipCode, pt.PatAddress1, pt.PatAddress2, pt.PatTel1, pt.PatTel2 });
+            return r.ToArray();
+        }
+
+        // CSV（UTF-8 BOM付き、見出し行、各項目を""で囲み中の"は""に）を出力先に書き、データ行の数を返す
+        private int WriteCsv(string filename, string[] header, List<string[]> rows)
+        {
+            using (StreamWriter sw = new StreamWriter(Path.Combine(txtOutputFolder.Text, filename), false, new UTF8Encoding(true)))
+            {
+                sw.NewLine = "\r\n";
+                sw.WriteLine(CsvLine(header));
+                foreach (string[] row in rows)
+                    sw.WriteLine(CsvLine(row));
+            }
+            return rows.Count;
+        }
+
+        private static string CsvLine(string[] fields)
+        {
+            List<string> quoted = new List<string>();
+            foreach (string f in fields)
+                quoted.Add("\"" + (f ?? "").Replace("\"", "\"\"") + "\"");
+            return string.Join(",", quoted);
         }
     }
 
