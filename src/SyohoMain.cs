@@ -299,13 +299,17 @@ namespace OrcaToCSV
                             break;
 
                         case XmlNodeType.EndElement:
-                            if (reader.Name == "Medical_List_Information_child ")
+                            if (reader.Name == "Medical_List_Information_child")
                             {
                                 jyusinseq++;
                             } else if (reader.Name == "PublicInsurance_Information_child")
                                 pubinsuseq++;
+                            else if (reader.Name == "PublicInsurance_Information")
+                                pubinsuseq = 0;
                             else if (reader.Name == "Medical_Information_child")
                                 medicalinfoseq++;
+                            else if (reader.Name == "Medical_Information")
+                                medicalinfoseq = 0;
                             else if (reader.Name == "Medication_info_child")
                             {
                                 medicationinfoseq++;

@@ -89,5 +89,35 @@ namespace OrcaToCSV.Tests
             Assert.Equal("1", info.diseaseinfo[0].DiseRecePrint);
             Assert.Equal("2", info.diseaseinfo[1].DiseRecePrint);
         }
+
+        static string MedicalList(string combination, string publicClass, string medicalClass, string medication)
+        {
+            return "<Medical_List_Information_child><Insurance_Combination_Number>" + combination + "</Insurance_Combination_Number>" +
+                "<HealthInsurance_Information><PublicInsurance_Information><PublicInsurance_Information_child><PublicInsurance_Class>" +
+                publicClass + "</PublicInsurance_Class></PublicInsurance_Information_child></PublicInsurance_Information></HealthInsurance_Information>" +
+                "<Medical_Information><Medical_Information_child><Medical_Class>" + medicalClass + "</Medical_Class><Medication_info>" +
+                "<Medication_info_child><Medication_Code>" + medication + "</Medication_Code></Medication_info_child>" +
+                "</Medication_info></Medical_Information_child></Medical_Information></Medical_List_Information_child>";
+        }
+
+        [Fact]
+        public void SyohoXMLRead_EachMedicalListEntryGetsItsOwnInsuranceAndClasses()
+        {
+            string file = Write("SyohoEntries.xml", "<Medical_List_Information>" +
+                MedicalList("0001", "010", "11", "111000110") +
+                MedicalList("0002", "020", "21", "620000001") +
+                "</Medical_List_Information>");
+
+            JyusinPatientInfo info = SyohoMain.SyohoXMLRead(file);
+
+            Assert.Equal("0001", info.jyusininfo[0].InsuCombiNum);
+            Assert.Equal("010", info.jyusininfo[0].pubInsu[0].pubInsuClass);
+            Assert.Equal("111000110", info.jyusininfo[0].medicalinfo[0].medicationinfo[0].MedicationCode);
+            Assert.Equal("", info.jyusininfo[0].medicalinfo[1].MedicalClass);
+            Assert.Equal("0002", info.jyusininfo[1].InsuCombiNum);
+            Assert.Equal("020", info.jyusininfo[1].pubInsu[0].pubInsuClass);
+            Assert.Equal("21", info.jyusininfo[1].medicalinfo[0].MedicalClass);
+            Assert.Equal("620000001", info.jyusininfo[1].medicalinfo[0].medicationinfo[0].MedicationCode);
+        }
     }
 }
