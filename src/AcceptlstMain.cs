@@ -138,7 +138,7 @@ namespace OrcaToCSV
                     switch (reader.NodeType)
                     {
                         case XmlNodeType.Element:
-                            xmlName = reader.Name.ToString();
+                            xmlName = reader.Name;
                             if (reader.Name == "PublicInsurance_Information")
                                 treatment = true;
                             break;

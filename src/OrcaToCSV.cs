@@ -427,7 +427,7 @@ namespace OrcaToCSV
                     switch (reader.NodeType)
                     {
                         case XmlNodeType.Element:
-                            node = reader.Name.ToString();
+                            node = reader.Name;
                             break;
                         case XmlNodeType.Text:
                             switch (node)
@@ -759,7 +759,7 @@ namespace OrcaToCSV
                     switch (reader.NodeType)
                     {
                         case XmlNodeType.Element:
-                            node = reader.Name.ToString();
+                            node = reader.Name;
                             break;
                         case XmlNodeType.Text:
                             switch (node)

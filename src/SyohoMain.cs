@@ -183,7 +183,7 @@ namespace OrcaToCSV
                     switch (reader.NodeType)
                     {
                         case XmlNodeType.Element:
-                            xmlName = reader.Name.ToString();
+                            xmlName = reader.Name;
                             break;
                         case XmlNodeType.Text:
                             switch (xmlName)
