@@ -9,7 +9,7 @@ namespace OrcaToCSV
 {
     public class DiseaseMain
     {
-        public static void GetData(OrcaToCSV.ConnfigInfo con, String p, String m)
+        public static void GetData(OrcaToCSV.ConnfigInfo con, String patientId, String baseDate)
         {
             String serverIp = con.OrcaSVIPAddress;
             String serverPort = con.OrcaSVPort;
@@ -24,8 +24,8 @@ namespace OrcaToCSV
 
                 String sendtext = "\r\n" + "<data>\r\n" +
                     "        <disease_inforeq type=\"record\">\r\n" +
-                    "                <Patient_ID type=\"string\">" + p + "</Patient_ID>\r\n" +
-                    "                <Base_Date type=\"string\">" + m + "</Base_Date>\r\n" +
+                    "                <Patient_ID type=\"string\">" + patientId + "</Patient_ID>\r\n" +
+                    "                <Base_Date type=\"string\">" + baseDate + "</Base_Date>\r\n" +
                     "        </disease_inforeq>\r\n" +
                     "</data>\r\n      ";
                 /* 送信するXMLデータ作成 */

@@ -546,7 +546,7 @@ namespace OrcaToCSV
             }
         }
 
-        public static void GetJyusinPtList(OrcaToCSV.ConnfigInfo con, string ReqCd, string d, string DeptCd)
+        public static void GetJyusinPtList(OrcaToCSV.ConnfigInfo con, string ReqCd, string VisitDate, string DeptCd)
         {
 
             string APIAddress = con.OrcaSVIPAddress;
@@ -566,7 +566,7 @@ namespace OrcaToCSV
 <data>
         <visitptlstreq type=""record"">
                 <Request_Number type=""string"">" + ReqCd + @"</Request_Number>
-                <Visit_Date type=""string"">" + d + @"</Visit_Date>
+                <Visit_Date type=""string"">" + VisitDate + @"</Visit_Date>
                 <Department_Code type=""string"">" + DeptCd + @"</Department_Code>
         </visitptlstreq>
 </data>
